@@ -38,7 +38,7 @@ namespace Peltara.Framework.Expressions.Binary.Base
 		public override Expression<Func<T, bool>> ToExpression()
 		{
 			//If we have no right side, return the left expression
-			if (Right == null || Operation == Operation.Undefined)
+			if (Right == null || Operation == Operation.LeftOnly)
 			{
 				return Left.ToExpression();
 			}
