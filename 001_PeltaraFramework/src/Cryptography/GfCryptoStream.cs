@@ -60,19 +60,6 @@ namespace Peltara.Framework.Cryptography
 		/// <param name="disposing"></param>
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing)
-			{
-				if (transform != null)
-				{
-					transform.Dispose();
-				}
-
-				if (algorithm != null)
-				{
-					algorithm.Dispose();
-				}
-			}
-
 			try
 			{
 				base.Dispose(disposing);
@@ -83,6 +70,19 @@ namespace Peltara.Framework.Cryptography
 				if (disposing)
 				{
 					underlyingStream.Dispose();
+				}
+			}
+
+			if (disposing)
+			{
+				if (transform != null)
+				{
+					transform.Dispose();
+				}
+
+				if (algorithm != null)
+				{
+					algorithm.Dispose();
 				}
 			}
 		}
