@@ -46,8 +46,7 @@ namespace Peltara.Framework.EFCore
 
         public override Task<int> SaveChangesAsync(CancellationToken cancellationToken = default)
         {
-            this.ApplyCustomSaveOperations();
-
+            // The base routes to SaveChangesAsync(bool, CancellationToken), which applies the hooks.
             return base.SaveChangesAsync(cancellationToken);
         }
 
