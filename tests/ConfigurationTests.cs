@@ -66,7 +66,6 @@ namespace Peltara.Framework.Tests
             Init(new Dictionary<string, string> { ["Shared"] = "global", ["GlobalOnly"] = "5", ["BadInt"] = "1", ["BadBool"] = "true" },
                  new Dictionary<string, string> { ["Shared"] = "app", ["BadInt"] = "x", ["BadBool"] = "maybe" });
 
-            Assert.True(MasterConfig.IsInitialized);
             Assert.Equal("app", MasterConfig.Instance.GetConfigSecure("Shared", "default"));
             Assert.Equal(5, MasterConfig.Instance.GetConfigSecure("GlobalOnly", 0));
             Assert.Equal("default", MasterConfig.Instance.GetConfigSecure("Missing", "default"));

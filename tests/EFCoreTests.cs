@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
@@ -16,8 +17,8 @@ namespace Peltara.Framework.Tests
     {
         public int Id { get; set; }
         public string Name { get; set; }
-        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public int Updates { get; set; }
-        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public List<List<ChangedProperty>> Log { get; } = new List<List<ChangedProperty>>();
+        [NotMapped] public int Updates { get; set; }
+        [NotMapped] public List<List<ChangedProperty>> Log { get; } = new List<List<ChangedProperty>>();
 
         public void OnUpdate() => Updates++;
 
@@ -27,7 +28,7 @@ namespace Peltara.Framework.Tests
     public class CustomInsertRow : ICustomInsert
     {
         public int Id { get; set; }
-        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public DatabaseFacade Database { get; set; }
+        [NotMapped] public DatabaseFacade Database { get; set; }
 
         public void Insert(DatabaseFacade db) => Database = db;
     }
@@ -36,7 +37,7 @@ namespace Peltara.Framework.Tests
     {
         public int Id { get; set; }
         public string Name { get; set; }
-        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public List<string> Calls { get; } = new List<string>();
+        [NotMapped] public List<string> Calls { get; } = new List<string>();
 
         public void Update(DatabaseFacade db) => Calls.Add("update");
 
