@@ -54,6 +54,22 @@ namespace Peltara.Framework.Tests
         public void ConfigureEntity(EntityTypeBuilder<Tag> config) => config.HasKey(x => x.Code);
     }
 
+    public class Label
+    {
+        public string Code { get; set; }
+    }
+
+    public abstract class CodeMapping<T> : IFluentMapping<T>
+        where T : class
+    {
+        public abstract void ConfigureEntity(EntityTypeBuilder<T> config);
+    }
+
+    public class LabelMapping : CodeMapping<Label>
+    {
+        public override void ConfigureEntity(EntityTypeBuilder<Label> config) => config.HasKey(x => x.Code);
+    }
+
     public class TestSets : BaseSet
     {
         public TestSets(DbContext db) : base(db) { }
@@ -85,6 +101,7 @@ namespace Peltara.Framework.Tests
             Assert.NotNull(context.Model.FindEntityType(typeof(Item)));
             Assert.NotNull(context.Model.FindEntityType(typeof(CustomChangeRow)));
             Assert.Equal("Code", context.Model.FindEntityType(typeof(Tag)).FindPrimaryKey().Properties.Single().Name);
+            Assert.Equal("Code", context.Model.FindEntityType(typeof(Label)).FindPrimaryKey().Properties.Single().Name);
         }
 
         [Fact]

@@ -153,14 +153,15 @@ namespace Peltara.Framework.EFCore
             {
                 try
                 {
-                    // A mapping class is skipped when its base class already implements the
-                    // mapping interface, so an inherited mapping is applied only once.
+                    // Abstract mapping classes are not applied. A mapping class is skipped when its
+                    // non-abstract base class already implements the mapping interface, so an
+                    // inherited mapping is applied only once.
                     configurationsToLoad.AddRange(
                         assembly.GetTypes()
-                            .Where(p => p.IsClass && p.GetInterfaces().Any(i =>
+                            .Where(p => p.IsClass && !p.IsAbstract && p.GetInterfaces().Any(i =>
                                                                 i.IsGenericType &&
                                                                 i.GetGenericTypeDefinition() == typeof(IFluentMapping<>)))
-                            .Where(x => !(x.BaseType?.IsClass ?? false) || !x.BaseType.GetInterfaces().Any(i => i.IsGenericType &&
+                            .Where(x => !(x.BaseType?.IsClass ?? false) || x.BaseType.IsAbstract || !x.BaseType.GetInterfaces().Any(i => i.IsGenericType &&
                                                                                               i.GetGenericTypeDefinition() == typeof(IFluentMapping<>))));
                 }
                 catch (ReflectionTypeLoadException e)
