@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using Peltara.Framework.Data;
 using Peltara.Framework.Events;
 using Xunit;
@@ -13,6 +14,16 @@ namespace Peltara.Framework.Tests
         public enum Color { Red, Green }
 
         private class PingArgs : EventArgs { }
+
+        private class UiArgs : EventArgs { }
+
+        /// <summary>
+        /// Like a UI thread's context: posted work waits for its own thread, which is blocked in Send.
+        /// </summary>
+        private class BlockedThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
+        }
 
         private static IDataReader Reader()
         {
@@ -72,6 +83,20 @@ namespace Peltara.Framework.Tests
             GlobalEvents<PingArgs>.RemoveAllListeners();
             GlobalEvents<PingArgs>.Send("sender", args);
             Assert.Equal(2, calls.Count);
+        }
+
+        [Fact]
+        public void GlobalEvents_SendReturnsOnSingleThreadedContext()
+        {
+            GlobalEvents<UiArgs>.OnEvent += (sender, e) => { };
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedThreadContext());
+                GlobalEvents<UiArgs>.Send("sender", new UiArgs());
+            }) { IsBackground = true };
+
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(10)));
         }
     }
 }

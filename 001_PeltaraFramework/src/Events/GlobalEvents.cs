@@ -20,13 +20,15 @@ namespace Peltara.Framework.Events
 
         public static async Task SendAsync(object sender, T args, CancellationToken ct = default)
         {
-            if (OnEvent == null) return;
+            var handlers = OnEvent;
+            if (handlers == null) return;
 
             // The list is taken once, so handlers added or removed during the send do not affect
             // this round.
-            var invocationList = OnEvent.GetInvocationList();
+            var invocationList = handlers.GetInvocationList();
             var tasks = invocationList.Select(x => SendAsync(x, sender, args, ct)).ToArray();
-            await Task.WhenAll(tasks);
+            // Not resumed on the caller's context, so Send can block a UI thread without a deadlock.
+            await Task.WhenAll(tasks).ConfigureAwait(false);
         }
 
         public static void RemoveAllListeners() => OnEvent = null;
