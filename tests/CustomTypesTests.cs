@@ -111,15 +111,36 @@ namespace Peltara.Framework.Tests
             AssertSameValues(sample, JsonConvert.DeserializeObject<Holder>(JsonConvert.SerializeObject(sample)));
         }
 
-        [Fact]
-        public void CustomTypes_XmlRoundTripThroughDataContractSerializer()
+        private static Holder XmlRoundTrip(Holder holder)
         {
             var serializer = new DataContractSerializer(typeof(Holder));
             var stream = new MemoryStream();
-            serializer.WriteObject(stream, Sample());
+            serializer.WriteObject(stream, holder);
             stream.Position = 0;
+            return (Holder)serializer.ReadObject(stream);
+        }
 
-            AssertSameValues(Sample(), (Holder)serializer.ReadObject(stream));
+        [Fact]
+        public void CustomTypes_XmlRoundTripThroughDataContractSerializer()
+        {
+            AssertSameValues(Sample(), XmlRoundTrip(Sample()));
+        }
+
+        [Fact]
+        public void GfDateTimeOffset_XmlReadsEmptyValueBackWestOfUtc()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal(DateTimeOffset.MinValue, XmlRoundTrip(new Holder()).Offset.DateTimeOffset);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace Peltara.Framework.CustomTypes
 			string xml = reader.ReadElementContentAsString();
 			// DateTime.Parse uses the current culture; the output of WriteXml, round-trip "o",
 			// parses under any culture.
-			DateTimeOffset = DateTime.Parse(xml) <= MinValue ? (DateTimeOffset)DateTime.MinValue.ToUniversalTime() : DateTimeOffset.Parse(xml);
+			DateTimeOffset = DateTime.Parse(xml) <= MinValue ? DateTimeOffset.MinValue : DateTimeOffset.Parse(xml);
 		}
 
 		public void WriteXml(XmlWriter writer)
