@@ -42,7 +42,7 @@ namespace Peltara.Framework.Configuration
 			this.fullPath = fullPath;
 			this.application = application;
 
-			if (fullPath.Trim().Length == 0)
+			if (string.IsNullOrWhiteSpace(fullPath))
 			{
 				throw new FileNotFoundException("No master.config file defined!");
 			}

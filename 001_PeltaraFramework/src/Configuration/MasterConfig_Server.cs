@@ -178,7 +178,7 @@ namespace Peltara.Framework.Configuration
         public static long MaxLogFilesizeInMegabytes
         {
             // Converts megabytes to bytes, e.g. the default 50 gives 52,428,800.
-            get { return Instance.GetConfigSecure("MaxLogFilesizeInMegabytes", 50) * 1024 * 1024; }
+            get { return Instance.GetConfigSecure("MaxLogFilesizeInMegabytes", 50) * 1024L * 1024; }
         }
 
         public static string ComposerFontDir
@@ -657,7 +657,7 @@ namespace Peltara.Framework.Configuration
         {
             get
             {
-                return Instance.GetConfigSecure("ExportDirectoryUrl", Path.Combine(MainServerURL_Data, ExportSubDir, "Converted"));
+                return Instance.GetConfigSecure("ExportDirectoryUrl", Path.Combine(MainServerURL_Data, ExportSubDir, "Converted").Replace("\\", "/"));
             }
         }
 
