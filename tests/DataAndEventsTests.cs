@@ -18,7 +18,7 @@ namespace Peltara.Framework.Tests
         private class UiArgs : EventArgs { }
 
         /// <summary>
-        /// Like a UI thread's context: posted work waits for its own thread, which is blocked in Send.
+        /// Stands in for a UI thread's context whose thread is blocked in Send: posted work never runs.
         /// </summary>
         private class BlockedThreadContext : SynchronizationContext
         {
