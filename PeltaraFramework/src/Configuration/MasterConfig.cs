@@ -306,9 +306,7 @@ namespace Peltara.Framework.Configuration
 
 				if (val != null)
 				{
-					{
-						return System.Convert.ToBoolean(val);
-					}
+					return System.Convert.ToBoolean(val);
 				}
 			}
 			catch {}

@@ -14,7 +14,7 @@ namespace Peltara.Framework.Configuration
     /// changed values apply on the next read. LoginBanPeriodsSeconds is the exception; it is
     /// cached. The constructor is protected, so no instance is created from outside.
     /// </summary>
-    public class MasterConfig_Server : Peltara.Framework.Configuration.MasterConfig
+    public class MasterConfig_Server : MasterConfig
     {
 
         #region Members

@@ -41,12 +41,10 @@ namespace Peltara.Framework.Cryptography
 				var originalData = encoder.GetBytes(value);
 				var signedData = Convert.FromBase64String(signatureBase64);
 
-				var isSignedCorrectly = rsa.VerifyData(
+				return rsa.VerifyData(
 					originalData,
 					CryptoConfig.MapNameToOID(HashType),
 					signedData);
-
-				return isSignedCorrectly;
 			}
 			catch (Exception exception)
 			{
